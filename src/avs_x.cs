@@ -25,9 +25,9 @@ namespace pcx_reader.decoders
                 AVS_X_Header _bmHeader = new AVS_X_Header();
 
                 binReader.BaseStream.Seek(0, SeekOrigin.Begin);
-                // Both dimensions are 4-byte little-endian values at offsets 0 and 4.
-                _bmHeader.Width = binEnd.combine(binReader, 4, BinaryEndian.ByteOrder.LittleEndian);
-                _bmHeader.Height = binEnd.combine(binReader, 4, BinaryEndian.ByteOrder.LittleEndian);
+                // Both dimensions are 4-byte big-endian values at offsets 0 and 4.
+                _bmHeader.Width = binEnd.combine(binReader, 4, BinaryEndian.ByteOrder.BigEndian);
+                _bmHeader.Height = binEnd.combine(binReader, 4, BinaryEndian.ByteOrder.BigEndian);
 
                 return _bmHeader;
             }
