@@ -103,9 +103,10 @@ namespace pcx_reader.decoders
             image.UnlockBits(bmd);
 
             MemoryStream ms = new MemoryStream();
-            // Saving as BMP and reloading through a stream hands the pixels to WPF, which cannot
-            // use the GDI+ Bitmap directly.
-            image.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+            // Saving as PNG and reloading through a stream hands the pixels to WPF, which cannot
+            // use the GDI+ Bitmap directly; PNG keeps the alpha that a 32-bit BMP would drop.
+            image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            image.Dispose();
             // The stream must be rewound, or BitmapImage reads from the end and finds no data.
             ms.Position = 0;
             BitmapImage bmpImg = new BitmapImage();
