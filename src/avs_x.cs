@@ -41,7 +41,7 @@ namespace pcx_reader.decoders
 
             readData(fname, _header.Width, _header.Height, out pixelDataA, out pixelDataR, out pixelDataG, out pixelDataB);
 
-            return bmpFromBinaryPBM(_header.Width, _header.Height, pixelDataA, pixelDataR, pixelDataG, pixelDataB);
+            return bmpFromBinaryARGB(_header.Width, _header.Height, pixelDataA, pixelDataR, pixelDataG, pixelDataB);
         }
 
         private void readData(string fname, int width, int height, out byte[] pixelDataA, out byte[] pixelDataR, out byte[] pixelDataG, out byte[] pixelDataB)
@@ -74,7 +74,7 @@ namespace pcx_reader.decoders
                
             }
         }
-        private unsafe BitmapImage bmpFromBinaryPBM(int width, int height, byte[] pixelsA, byte[] pixelsR, byte[] pixelsG, byte[] pixelsB)
+        private unsafe BitmapImage bmpFromBinaryARGB(int width, int height, byte[] pixelsA, byte[] pixelsR, byte[] pixelsG, byte[] pixelsB)
         {
             Bitmap image = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
